@@ -106,9 +106,8 @@ namespace SafetyX8
             IReport returner = null;
 
             string[] parser = cmd.Split(',');
-            // A report with no comma yields null, so Parse then wraps a null report as REPORT
-            // rather than ERROR.
-            if (parser.Length > 1)
+            // The id is read even when no comma-separated fields follow it, e.g. "$report=12".
+            if (parser.Length > 0)
             {
                 string aux;
                 int idrel;

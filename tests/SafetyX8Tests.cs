@@ -66,9 +66,9 @@ namespace SafetyX8Tests
             Assert.Equal(RetType.REPORT, ret.Type);
             Assert.Equal(12, Assert.IsType<Report>(ret.Value).PK_ReportId);
 
-            ret = handler.Parse("$report");
+            ret = handler.Parse("$report=12");
             Assert.Equal(RetType.REPORT, ret.Type);
-            Assert.Null(ret.Value);
+            Assert.Equal(12, Assert.IsType<Report>(ret.Value).PK_ReportId);
 
             ret = handler.Parse("$report=x,ok");
             Assert.Equal(RetType.ERROR, ret.Type);
