@@ -308,9 +308,9 @@ namespace SafetyX8
             {
                 // Returns a new list on each call, so callers cannot change the route ids seen by
                 // later callers.
-                List<int> loe = new List<int>();
-                loe.Add(1);
-                return loe;
+                List<int> ids = new List<int>();
+                ids.Add(1);
+                return ids;
             }
         }
     }
