@@ -105,16 +105,16 @@ namespace SafetyX8
         {
             IReport returner = null;
 
-            string[] parser = cmd.Split(',');
+            string[] fields = cmd.Split(',');
             // The id is read even when no comma-separated fields follow it, e.g. "$report=12".
-            if (parser.Length > 0)
+            if (fields.Length > 0)
             {
                 string aux;
                 int idrel;
 
                 // Strips "report", "=" and "$" from the first field so only the numeric id is
                 // left, e.g. "$report=12" yields 12.
-                aux = parser[0].Replace("report", "").Replace("=", "").Replace("$", "");
+                aux = fields[0].Replace("report", "").Replace("=", "").Replace("$", "");
                 try
                 {
                     idrel = Int32.Parse(aux);
